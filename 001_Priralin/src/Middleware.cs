@@ -14,7 +14,7 @@ public class Middleware
 
 	public static void Init (string configFilePath, AppStore appStore) {
 
-		ConfigFileContents config = ConfigFileParser.ParseTextResource(configFilePath, null);
+		ConfigFileContents config = Priralin.ConfigFileParser.ParseTextResource(configFilePath, null);
 
 		Init(config, appStore);
 	}

@@ -208,6 +208,21 @@ public partial class DebugUtils : MonoBehaviour
     }
 
     //----------------------------------------------------
+    // A button at pos; pos then moves down one button, and to the next column at the screen's foot
+    bool DrawButton( string text, ref Vector2 pos, Vector2 size )
+    {
+        bool pressed= GUI.Button( new Rect( pos.x, pos.y, size.x, size.y ), text );
+
+        pos.y += size.y;
+        if ( pos.y + size.y > Screen.height )
+        {
+            pos.y = 0;
+            pos.x += size.x;
+        }
+        return pressed;
+    }
+
+    //----------------------------------------------------
     private void DrawUtilsDebug()
     {
         // FPS

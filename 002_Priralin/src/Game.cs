@@ -86,7 +86,7 @@ public class game : MonoBehaviour
 
         if ( Application.platform == RuntimePlatform.Android )
         {
-            if ( Middleware.GetAppStore() == AppStore.AMAZON )
+            if ( Middleware.GetAppStore() == AppStore.Amazon )
             {
                 Application.OpenURL("http://links.example/game_amazon");
             }
@@ -104,8 +104,8 @@ public class game : MonoBehaviour
 	private void Start() 
 	{
         // Config must be parsed before Middleware.Init and before any use of isFree.
-        gameConfig = ConfigFileParser.ParseTextResource("Specific/Config");
-        Middleware.Init(gameConfig, AppStore.GOOGLE);
+        gameConfig = Priralin.ConfigFileParser.ParseTextResource("Specific/Config");
+        Middleware.Init(gameConfig, AppStore.GooglePlay);
 
 
  		Application.targetFrameRate = 60;
@@ -228,6 +228,7 @@ public class game : MonoBehaviour
 	
 	void OnApplicationPause(bool pause)
 	{
+		if (pause) Middleware.OnPause(); else Middleware.OnResume();
 		if( !DEV_SETUP )
 		{
 			if(currentScreen != null) 
@@ -261,6 +262,7 @@ public class game : MonoBehaviour
         Priralin.Profiler.EndSection();
 
         UpsellConfig.Update();
+        Middleware.Update();
 				
         Priralin.Profiler.EndSection();
 

@@ -4,6 +4,9 @@ public class SoundManager : MonoBehaviour
 {
 	static SoundManager instance = null;
 
+	// Index into BackgroundNames: game.Start puts the front-end music at 1.
+	public enum BG_Tracks { Front_Sadness = 1 }
+
 	private string[] backgroundNames;
 	private AudioSource playingBackground;
 	private bool backGroundPlaying;

@@ -27,7 +27,7 @@ public class UpsellConfig
         if (!PlayerPrefs.HasKey("ABTestUser"))
         {
             // Using 50/50
-            PlayerPrefs.SetInt("ABTestUser", (Random.value < 0.5f) ? 0 : 1);
+            PlayerPrefs.SetInt("ABTestUser", (UnityEngine.Random.value < 0.5f) ? 0 : 1);
         }
     }
 
@@ -55,7 +55,7 @@ public class UpsellConfig
         {
             if (www.error == null)
             {
-                config = ConfigFileParser.ParseString(www.text);
+                config = Priralin.ConfigFileParser.ParseString(www.text);
 
                 if (config != null)
                 {

@@ -42,6 +42,28 @@ public partial class FileParser : MonoBehaviour
 		PlayerPrefs.SetInt(RuntimeServices.op_Addition("___ParsedConfigFile", UniqueId), 1);
 	}
 
+	/// <summary>
+	/// Feeds each line to Processor: ProcessLine first, then "key value" split at the first space or
+	/// tab. A value that is a number (invariant culture, so "128,64" is not one) goes to
+	/// ProcessFloat, and to ProcessString when that declines it or it is no number. Blank lines and
+	/// lines starting with "//" are skipped.
+	/// </summary>
+	public virtual void ParseText(string text, string name)
+	{
+		foreach (string raw in text.Split('\n'))
+		{
+			string line = raw.Trim();
+			if (line.Length == 0 || line.StartsWith("//") || Processor.ProcessLine(line)) continue;
+			int split = line.IndexOfAny(new char[] { ' ', '\t' });
+			string key = (split < 0) ? line : line.Substring(0, split);
+			string value = (split < 0) ? string.Empty : line.Substring(split + 1);
+			float number;
+			bool isNumber = float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number);
+			if (isNumber && Processor.ProcessFloat(key, number)) continue;
+			if (!Processor.ProcessString(key, value)) Debug.LogWarning(RuntimeServices.op_Addition(RuntimeServices.op_Addition(name, ": line not used: "), line));
+		}
+	}
+
 	public virtual void CheckParsed() 
 	{
 		if (PlayerPrefs.GetInt(RuntimeServices.op_Addition("___ParsedConfigFile", UniqueId)) != 1) Start();

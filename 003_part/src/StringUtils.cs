@@ -13,6 +13,22 @@ public partial class StringUtils : Object
 	}
 
 	/// <summary>
+	/// The comma-separated numbers of s as boxed floats, or null when a part is not a number.
+	/// </summary>
+	public static Array BreakDownVector(string s)
+	{
+		if (s == null) return null;
+		Array array = new Array();
+		foreach (string part in s.Split(','))
+		{
+			float f;
+			if (!float.TryParse(part, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f)) return null;
+			array.Add(f);
+		}
+		return array;
+	}
+
+	/// <summary>
 	/// Throws when the breakdown is null or has fewer than two parts. Any extra parts are ignored.
 	/// </summary>
 	public static Vector2 ParseVec2(string s)

@@ -217,7 +217,7 @@ public class UIControl
         return new Vector2(m_Dimensions.x, m_Dimensions.y);
     }
     
-    protected virtual void NotifyChanged() {
+    public virtual void NotifyChanged() {
 		UISystem.NotifyContentsChanged();
 	}
 

@@ -16,7 +16,7 @@ public class UIControlFactory : LineProcessor
     
     protected Vector2 m_TexSize;
     
-    public override Vector2 TexSize() {
+    public virtual Vector2 TexSize() {
 	    return m_TexSize;
 	}
     
@@ -40,7 +40,7 @@ public class UIControlFactory : LineProcessor
     /// max.y). Example: "128,64" with a size of (64,32) on a 512x512 texture gives (0.25, 0.125,
     /// 0.375, 0.1875).
     /// </summary>
-    public override Vector4 ComputeTCV4(String s, Vector2 size) {
+    public virtual Vector4 ComputeTCV4(String s, Vector2 size) {
 		Vector2 touse = StringUtils.ParseVec2(s);
         Vector4 ret = new Vector4();
         ret.x = touse.x/m_TexSize.x;
@@ -188,7 +188,7 @@ public class UIControlFactory : LineProcessor
     /// <summary>
     /// Returns the first entry in file order, so with duplicate names the earlier definition wins.
     /// </summary>
-    public override UIControlDef FindDefByName(String Name) {
+    public virtual UIControlDef FindDefByName(String Name) {
 	    int size = m_Entries.length;
         for ( int i=0; i != size; i++ ) {
             UIControlDef elm = m_Entries[i] as UIControlDef;
@@ -199,7 +199,7 @@ public class UIControlFactory : LineProcessor
         return null;	
 	}
     
-    public override UIControl CreateControl(String Name) {
+    public virtual UIControl CreateControl(String Name) {
         UIControlDef def = null;
         if(def == null) {
             def = FindDefByName(Name);

@@ -13,7 +13,7 @@ public class UIControl_Checkbox : UIControl_TextButton
         this.m_Changed = true;
     }
 
-    public override void OnClicked()
+    protected override void OnClicked()
     {
         this.m_Checked = !this.m_Checked;
         this.m_Changed = true;

@@ -35,6 +35,38 @@ public partial class UIControl_TextWithBackground : UIControl_TextureRegion
         return (RuntimeServices.op_Addition(s.Substring(0, at), c) + s.Substring(at + UnityScript.Lang.Extensions.get_length(c)));
     }
 
+    /// <summary>
+    /// Wraps t into lines of at most m_CharsPerLine characters, breaking at spaces. A word longer
+    /// than a line stands on a line of its own; line breaks already in t are kept.
+    /// </summary>
+    public virtual string AddLineBreaks(string t)
+    {
+        if (t == null || this.m_CharsPerLine <= 0) return t;
+        string result = string.Empty;
+        foreach (string paragraph in t.Split('\n'))
+        {
+            string line = null;
+            foreach (string word in paragraph.Split(' '))
+            {
+                if (line == null)
+                {
+                    line = word;
+                }
+                else if (line.Length > 0 && line.Length + 1 + word.Length > this.m_CharsPerLine)
+                {
+                    result += line + "\n";
+                    line = word;
+                }
+                else
+                {
+                    line += " " + word;
+                }
+            }
+            result += line + "\n";
+        }
+        return result.Substring(0, result.Length - 1);
+    }
+
     public virtual void SetText(string t)
     {
         // Line breaks are added here only. Setup stores def.Text as given.
