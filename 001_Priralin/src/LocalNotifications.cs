@@ -77,7 +77,7 @@ public class LocalNotifications {
 		else
 		{
 			// Other platform
-			Middleware.Log("LocalNotifications.CancelAll()");
+			Middleware.Log("LocalNotifications.CancelNotificationsWithId(" + notificationId + ")");
 		}
 		return 0;
 	}

@@ -169,9 +169,8 @@ public class game : MonoBehaviour
 			result += "Survivor!  ";
 			int percentHundreds = ( score - 100000 ) ;
 			int percent = 	percentHundreds / 100;
-			// The remainder is printed without zero padding, so 5 hundredths shows as ".5" and not
-			// ".05".
-			int various = percentHundreds - 100 * percent;
+			// The remainder is printed with two digits, so 5 hundredths shows as ".05".
+			string various = (percentHundreds - 100 * percent).ToString("00");
 			result += (percent + "." + various + " %");
 			return result;		
 		}
@@ -180,7 +179,7 @@ public class game : MonoBehaviour
 		// leading spaces roughly line up scores of different lengths.
 		float seconds = (float)score * 0.01f;
 		int intSeconds = (int)(seconds);
-		int hundredths = score - 100 * intSeconds;
+		string hundredths = (score - 100 * intSeconds).ToString("00");
 		
 		if(intSeconds < 0) { intSeconds = 0; }
 		

@@ -1424,13 +1424,13 @@ buttons[3].InitAlphaTimes (0);
         float zenFinal = zenPerc * 100f;
 
         // The whole and hundredths parts are built by hand, e.g. 75.42 gives tens 75 and units 42.
-        // Units below 10 print without a leading zero, so 75.05 shows as "75.5".
+        // Units print with two digits, so 75.05 shows as "75.05".
         int tens = (int)zenPerc;
         
         int units = (int)zenFinal;
         units -= tens * 100;
         
-        scoreString = "         " + tens + "." + units + " %";
+        scoreString = "         " + tens + "." + units.ToString("00") + " %";
         
         fadeOutLevel = LEVEL_FADE_INACTIVE;
         

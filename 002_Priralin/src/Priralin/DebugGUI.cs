@@ -66,9 +66,7 @@ namespace Priralin
 
             // Draw the text on top of border
             GUI.color = Color.white;
-            // Both boxes are drawn at the offset rect, so the white box covers the black one and
-            // the text.
-            GUI.Box(r2, String.Empty);
+            GUI.Box(r, s);
 
             // Restore the GUI to original system
             GUI.color = origGUIColor;
