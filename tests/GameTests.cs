@@ -49,7 +49,7 @@ public class GameTests
     [Fact]
     public void HospitalRoundScoresPressesOnTheBeat()
     {
-        string output = Scene.Start("game", Scene.Sample("game.txt", 50).Append("50 quit").ToArray());
+        string output = Scene.Start("game", Scene.Sample("game.txt", 0, 50));
         Assert.DoesNotContain("Died", output);
         Assert.Contains("SurvivedSeconds_30", output);
         Assert.NotNull(Scene.Control("Button_A_Moving"));
@@ -80,7 +80,7 @@ public class GameTests
     [Fact]
     public void SurvivedPopupShowsTheZenPercentage()
     {
-        Scene.Start("game", Scene.Sample("game.txt", 20).Append("20 quit").ToArray());
+        Scene.Start("game", Scene.Sample("game.txt", 0, 20));
         // Past 356 s the round calls this; the free edition's trial ends every round before then.
         game.MainScreen.Survived();
         string output = Scene.Run("35 quit");

@@ -39,10 +39,11 @@ public static class Scene
         return Output.ToString();
     }
 
-    /// <summary>The script's lines up to a time, read from a sample.</summary>
-    public static string[] Sample(string file, float until) =>
+    /// <summary>A sample script's events from one time up to another, and a quit at the end.</summary>
+    public static string[] Sample(string file, float from, float until) =>
         File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "samples", file))
-            .Where(l => l.Trim().Length > 0 && !l.StartsWith("#") && float.Parse(l.Split(' ')[0]) < until).ToArray();
+            .Where(l => l.Trim().Length > 0 && !l.StartsWith("#") && float.Parse(l.Split(' ')[0]) is var t && t >= from && t < until)
+            .Append(until + " quit").ToArray();
 
     /// <summary>A mouse click at a point in screen space, origin bottom-left.</summary>
     public static string[] Click(float t, float x, float y) =>
