@@ -157,21 +157,24 @@ public class GameLibraryTests
 
     static string RunHost(string prefs)
     {
-        var script = Path.GetTempFileName();
+        var script = prefs + ".script";
         File.WriteAllText(script, "0.5 quit\n");
         var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + " game " + script) { RedirectStandardOutput = true };
         start.Environment["PLAYERPREFS_FILE"] = prefs;
         using var host = Process.Start(start);
         host.StandardOutput.ReadToEnd();
         host.WaitForExit();
+        File.Delete(script);
         return File.ReadAllLines(prefs).Single(l => l.Contains("ABTestUser"));
     }
 
     [Fact]
     public void UpsellGroupOnceDrawnStaysAcrossRuns()
     {
-        var prefs = Path.GetTempFileName();
+        var prefs = Path.Combine(Path.GetTempPath(), "PriralinTests.HostPrefs.txt");
+        File.Delete(prefs);
         string first = RunHost(prefs);
         for (int i = 0; i < 5; i++) Assert.Equal(first, RunHost(prefs));
+        File.Delete(prefs);
     }
 }

@@ -19,7 +19,8 @@ public static class Scene
     {
         System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
         PlayerLoop.Reset();
-        PlayerPrefs.FilePath = Path.GetTempFileName();
+        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "PriralinTests.PlayerPrefs.txt");
+        File.Delete(PlayerPrefs.FilePath);
         PlayerPrefs.Reload();
         Output = new StringWriter();
         Console.SetOut(Output);
