@@ -157,21 +157,42 @@ public class GameTests
     [Fact]
     public void DebugMenuOpensAfterThreeCornerTapsAndTogglesItsOptions()
     {
-        Scene.Start("game", Scene.Click(1, 10, 10).Concat(Scene.Click(1.5f, 10, 10)).Append("1.8 show").ToArray());
+        var taps = Scene.Click(1, 10, 10).Concat(Scene.Click(1.5f, 10, 10));
+        Scene.Start("game", taps.Append("1.8 show").ToArray());
         Assert.DoesNotContain("Close Menu", Scene.Output.ToString());
         Scene.Run(Scene.Click(2, 10, 10).Append("2.5 quit").ToArray());
         try
         {
             Scene.ClickGui(3, "Cheat OFF");
             Scene.ClickGui(4, "FPS OFF");
-            Scene.Run("5 show");
-            Assert.True(game.The.CHEAT);
-            Assert.Contains("gui Label (x:10, y:10, width:100, height:30)", Scene.Output.ToString());
-            Scene.ClickGui(6, "Close Menu");
+            Scene.ClickGui(5, "Screen Res OFF");
+            Scene.ClickGui(6, "Profiler OFF");
+            Scene.ClickGui(7, "Log OFF");
             Scene.Output.GetStringBuilder().Clear();
-            Scene.Run("7 show");
-            Assert.DoesNotContain("Cheat ON", Scene.Output.ToString());
+            string shown = Scene.Run("8 show");
+            Assert.True(game.The.CHEAT);
+            Assert.Contains("gui Label (x:10, y:10, width:100, height:30)", shown);
+            Assert.Contains("\"Resolution 1024x768\"", shown);
+            Assert.Contains("ZALLAFENProfiler information", shown);
+            Assert.Contains("\"LOG\"", shown);
+            Assert.Contains("\"Cheat ON\"", shown);
+
+            Scene.ClickGui(9, "ResetPlyrPrefs");
+            Scene.Output.GetStringBuilder().Clear();
+            shown = Scene.Run("10 show");
+            Assert.DoesNotContain("Close Menu", shown);
+            Assert.DoesNotContain("gui Label (x:10, y:10", shown);
+
+            Scene.Run(taps.Concat(Scene.Click(2, 10, 10)).Select(e => "1" + e).Append("13 quit").ToArray());
+            Scene.ClickGui(13, "Close Menu");
+            Scene.Output.GetStringBuilder().Clear();
+            Assert.DoesNotContain("Close Menu", Scene.Run("14 show"));
         }
-        finally { game.The.CHEAT = false; }
+        finally
+        {
+            game.The.CHEAT = false;
+            Priralin.Profiler.enabled = false;
+            Priralin.Log.enabled = false;
+        }
     }
 }

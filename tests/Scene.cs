@@ -50,7 +50,7 @@ public static class Scene
     public static string[] Click(float t, float x, float y) =>
         new[] { t + " mouse " + x + " " + y + " down", (t + 0.1f) + " mouse " + x + " " + y + " up" };
 
-    /// <summary>Clicks the GUI button with this label, found in a show of the current frame.</summary>
+    /// <summary>Clicks the GUI button whose label starts so, found in a show of the current frame.</summary>
     public static void ClickGui(float t, string label)
     {
         Run(t + " show");
