@@ -62,9 +62,8 @@ namespace UnityEngine
 
         public Component GetComponent(string className) => components.FirstOrDefault(c => c.GetType().Name == className);
 
-        static Type FindType(string className) =>
-            AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-                .First(t => t.Name == className && typeof(Component).IsAssignableFrom(t));
+        // The sources add only engine components by name.
+        static Type FindType(string className) => typeof(Component).Assembly.GetTypes().First(t => t.Name == className);
     }
 
     public class Component : Object
