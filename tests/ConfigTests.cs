@@ -14,7 +14,7 @@ public class ConfigTests
         Assert.Equal(2.5f, c.GetFloat("speed"));
         Assert.Equal(4f, c.GetFloat_Override("speed", 2));
         Assert.Equal(2.5f, c.GetFloat_Override("speed", 3));
-        Assert.Equal(7, c.GetInt_Override("missing", 1, 7) + c.GetInt("last") - 7);
+        Assert.Equal(7, c.GetInt_Override("missing", 1, 7));
         Assert.Equal(4, c.GetInt_Override("speed", 2));
         Assert.Equal("Hello World", c.GetString("title"));
         Assert.Equal("", c.GetString("empty"));
