@@ -54,10 +54,8 @@ public sealed class TestServer : IDisposable
             poll();
             Thread.Sleep(10);
         }
-        Assert(done());
+        Xunit.Assert.True(done(), "timed out");
     }
-
-    static void Assert(bool b) => Xunit.Assert.True(b, "timed out");
 
     public void Dispose() => listener.Close();
 }

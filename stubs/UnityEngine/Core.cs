@@ -110,7 +110,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
-        public static Exception LastException;
 
         public static void RunFrame()
         {
@@ -146,7 +145,6 @@ namespace UnityEngine
             Input.SetMouse(Vector2.zero, false);
             Input.EndFrame();
             Screen.SetResolution(1024, 768, false);
-            LastException = null;
         }
 
         static bool Alive(MonoBehaviour b) => !b.destroyed && b.gameObject;
@@ -159,11 +157,7 @@ namespace UnityEngine
                 var m = t.GetMethod(method, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, types, null);
                 if (m == null) continue;
                 try { m.Invoke(b, args); }
-                catch (TargetInvocationException e)
-                {
-                    LastException = e.InnerException;
-                    Console.WriteLine("Exception: " + e.InnerException);
-                }
+                catch (TargetInvocationException e) { Console.WriteLine("Exception: " + e.InnerException); }
                 return;
             }
         }
