@@ -37,7 +37,9 @@ public class ConfigTests
     {
         var c = Priralin.ConfigFileParser.ParseString("n many\ncolour 1,2\nkeyonly");
         Assert.Equal(5, c.GetInt("missing", 5));
-        Assert.Equal(0, c.GetInt("n", 5));
+        Assert.Equal(5, c.GetInt("n", 5));
+        Assert.Equal(2.5f, c.GetFloat("n", 2.5f));
+        Assert.Equal(7, c.GetInt_Override("n", 2, 7));
         Assert.Equal(Color.white, c.GetColor("colour", Color.white));
         Assert.Contains("Invalid color: 1,2", Scene.Output.ToString());
         Assert.False(c.ContainsKey("keyonly"));

@@ -30,7 +30,7 @@ namespace Priralin
 
             if(ContainsKey(key))
             {
-                int.TryParse(dictionary[key], out toReturn);
+                if(!int.TryParse(dictionary[key], out toReturn)) toReturn = defaultValue;
             }
 
             return toReturn;
@@ -43,7 +43,7 @@ namespace Priralin
 
             if(ContainsKey(key))
             {
-                float.TryParse(dictionary[key], out toReturn);
+                if(!float.TryParse(dictionary[key], out toReturn)) toReturn = defaultValue;
             }
 
             return toReturn;
@@ -61,11 +61,11 @@ namespace Priralin
             
             if(ContainsKey(indexedKey))
             {
-                float.TryParse(dictionary[indexedKey], out toReturn);
+                if(!float.TryParse(dictionary[indexedKey], out toReturn)) toReturn = defaultValue;
             }
             else if(ContainsKey(key))
             {
-                float.TryParse(dictionary[key], out toReturn);
+                if(!float.TryParse(dictionary[key], out toReturn)) toReturn = defaultValue;
             }
             
             return toReturn;
@@ -79,11 +79,11 @@ namespace Priralin
 
             if(ContainsKey(indexedKey))
             {
-                int.TryParse(dictionary[indexedKey], out toReturn);
+                if(!int.TryParse(dictionary[indexedKey], out toReturn)) toReturn = defaultValue;
             }
             else if(ContainsKey(key))
             {
-                int.TryParse(dictionary[key], out toReturn);
+                if(!int.TryParse(dictionary[key], out toReturn)) toReturn = defaultValue;
             }
             
             return toReturn;
