@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's object model and player loop (UnityEngine.Object, GameObject,
 // Component, MonoBehaviour, Transform, Camera). Only the members the game calls, plus PlayerLoop,
-// which plays the part of Unity's player: Start, Update and OnGUI each frame, on a simulated clock.
+// which plays the part of Unity's player: Start, Update and OnGUI each frame, on a simulated clock
+// (realtimeSinceStartup also moves by the real time passed within a frame).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,7 +103,8 @@ namespace UnityEngine
     /// <summary>
     /// Unity's player: every frame each MonoBehaviour of a live object gets Start once, then Update,
     /// then OnGUI, in the order the components were added. A component added during a frame starts on
-    /// the next one. Time moves by a fixed step of 1/60 s a frame.
+    /// the next one. Time moves by a fixed step of 1/60 s a frame; realtimeSinceStartup adds the real
+    /// time passed since the frame began, so timings within a frame measure real durations.
     /// </summary>
     public static class PlayerLoop
     {
@@ -114,7 +116,8 @@ namespace UnityEngine
         public static void RunFrame()
         {
             Time.frameCount++;
-            Time.realtimeSinceStartup = Time.frameCount * Step;
+            Time.frameTime = Time.frameCount * Step;
+            Time.sinceFrameStart.Restart();
             GUI.calls.Clear();
             var frame = behaviours.Where(Alive).ToList();
             foreach (var b in frame)
@@ -141,7 +144,8 @@ namespace UnityEngine
             behaviours.Clear();
             started.Clear();
             Time.frameCount = 0;
-            Time.realtimeSinceStartup = 0;
+            Time.frameTime = 0;
+            Time.sinceFrameStart.Reset();
             Input.SetMouse(Vector2.zero, false);
             Input.EndFrame();
             Screen.SetResolution(1024, 768, false);
@@ -168,7 +172,7 @@ namespace UnityEngine
         /// </summary>
         public static void Show()
         {
-            Console.WriteLine("== show at " + Time.realtimeSinceStartup.ToString("0.00") + " s, screen " + Screen.width + "x" + Screen.height);
+            Console.WriteLine("== show at " + Time.frameTime.ToString("0.00") + " s, screen " + Screen.width + "x" + Screen.height);
             foreach (var o in objects)
             {
                 var filter = o.GetComponent<MeshFilter>();

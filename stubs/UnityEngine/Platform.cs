@@ -50,7 +50,10 @@ namespace UnityEngine
     {
         public static int frameCount { get; internal set; }
         public static float deltaTime => PlayerLoop.Step;
-        public static float realtimeSinceStartup { get; internal set; }
+        internal static float frameTime;
+        internal static readonly System.Diagnostics.Stopwatch sinceFrameStart = new System.Diagnostics.Stopwatch();
+        /// <summary>The frame's simulated time plus the real time since the frame began, so it moves within a frame.</summary>
+        public static float realtimeSinceStartup => frameTime + (float)sinceFrameStart.Elapsed.TotalSeconds;
     }
 
     public enum RuntimePlatform { OSXEditor, WindowsEditor, LinuxPlayer, IPhonePlayer, Android }
