@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -176,7 +175,7 @@ public class GameTests
             Assert.Contains("gui Label (x:10, y:10, width:100, height:30)", shown);
             Assert.Contains("\"Resolution 1024x768\"", shown);
             Assert.Contains("ZALLAFENProfiler information", shown);
-            Assert.True(float.Parse(Regex.Match(shown, @"Main loop (\S+)").Groups[1].Value, CultureInfo.InvariantCulture) > 0);
+            Assert.True(float.Parse(Regex.Match(shown, @"Main loop (\S+)").Groups[1].Value) > 0);
             Assert.Contains("\"LOG\"", shown);
             Assert.Contains("\"Cheat ON\"", shown);
 
