@@ -23,7 +23,9 @@ public class GameLibraryTests
         Assert.Equal(0f, source.volume);
         sound.UpdateSoundManager(1f);
         Assert.Equal(0.5f, source.volume, 3);
-        sound.UpdateSoundManager(1.1f);
+        // The same track again mid fade-in: the volume goes on from 0.5 up to 1.
+        sound.PlayBackground((int)SoundManager.BG_Tracks.Front_Sadness, 2f, 1f, true);
+        for (int i = 0; i < 3; i++) sound.UpdateSoundManager(1.1f);
         Assert.Equal(1f, source.volume);
 
         // Another track: the current one fades out, then track 0 fades in over 0.5 s.
@@ -42,6 +44,13 @@ public class GameLibraryTests
         sound.UpdateSoundManager(0.1f);
         Assert.Equal(0.7f, source.volume, 3);
         for (int i = 0; i < 10; i++) sound.UpdateSoundManager(0.1f);
+        Assert.Equal(0.2f, source.volume, 3);
+        // Asking for the playing track mid fade-out cancels the change of track.
+        sound.PlayBackground(1, 1f, 0.8f, true);
+        sound.UpdateSoundManager(0.5f);
+        sound.PlayBackground(0, 1f, 0.2f, true);
+        sound.UpdateSoundManager(1f);
+        Assert.Equal("HospitalMusic", source.clip.name);
         Assert.Equal(0.2f, source.volume, 3);
 
         game.SOUND_OFF = true;
@@ -83,6 +92,10 @@ public class GameLibraryTests
         var owner = new Owner();
         var player = new ImagePlayer("Graphics/DeathPlayer", owner);
         player.Update(0.1f);
+        GUI.calls.Clear();
+        player.OnGUI();
+        Assert.Contains(GUI.calls, c => c.Contains(") death1 "));
+        player.Update(3f);
         GUI.calls.Clear();
         player.OnGUI();
         Assert.Contains(GUI.calls, c => c.Contains("_death2"));

@@ -123,9 +123,9 @@ public abstract class GameScreen : Messenger {
 		else if (fadeInTime > 0f) {
 			AddFadeControl();
 			
-			// fadeOutTime is -1 during a fade-in, so this divides the negative elapsed difference
-			// by -1.
-			float col = (currentFadeTime-fadeInTime)/fadeOutTime;
+			// Alpha runs from 1 at the start toward 0 over fadeInTime; with time 2 and 0.5 s gone,
+			// col is 0.75.
+			float col = (fadeInTime-currentFadeTime)/fadeInTime;
 			
 			fadeOverlay.SetColour(new Color(1,1,1,col));
 			

@@ -21,11 +21,12 @@ public class ImagePlayer:Messenger
 		imageDirectory = directory;
 		stage = 0;
 		numImages = 0;
-		// With timer negative, the first Update moves to stage 1, so stage 0 is never shown.
+		// Once picinfo is loaded, stage 0 takes its time and fade as NextStage gives them.
 		timer = -1.0f;
 		fadeTime = 1.0f;
 		MaxFadeTime =2.0f;
 		LoadData(directory);
+		if(numImages > 0) { stage = -1; NextStage(); }
 	}
 	
 	public void NextStage()
@@ -160,9 +161,8 @@ public class ImagePlayer:Messenger
 			}
 			str = reader.ReadLine();
 			
-			// Parsed with the current culture, so in locales that use a comma as the decimal
-			// separator a value like "2.5" can parse differently or throw.
-			imagesTimes[i] = (float)System.Convert.ToDouble(str);
+			// Parsed with the invariant culture, so "2.5" reads the same in every locale.
+			imagesTimes[i] = (float)System.Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 }

@@ -81,10 +81,12 @@ public class SoundManager : MonoBehaviour
 
 		if (playingBackground.isPlaying == true)
 		{
-			// Asking for the current track again cancels any fade and just moves toward the new
-			// volume.
+			// Asking for the current track again cancels any fade and just moves from the volume
+			// reached toward the new volume.
 			if (idx == playingBackIdx)	// already playing, or fading in, must want to change volume, or cancel a fade out
 			{
+				requestedBackIdx = idx;
+				playingVolume = playingBackground.volume;
 				if (playingVolume != vol)
 				{
 					changeVolume = vol;

@@ -171,7 +171,8 @@ public class SubliminalImagePlayer : Messenger
 			}
 		
 			text = reader.ReadLine();
-			imagesTimes[i] = (float) Convert.ToDouble(text);
+			// Parsed with the invariant culture, so "2.5" reads the same in every locale.
+			imagesTimes[i] = (float) Convert.ToDouble(text, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 

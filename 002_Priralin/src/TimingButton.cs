@@ -78,7 +78,7 @@ public class TimingButton
         numPositionTimes = 0;
 
         loopLength = 2.0f;
-        position = new Vector2(640, 460);
+        position = new Vector2(0.5f, 0.5f);
 
         bTrialOff = false;
 
@@ -118,7 +118,7 @@ public class TimingButton
         buttonControl[2] = null;
 
         loopLength = 2.0f;
-        position = new Vector2(640, 460);
+        position = new Vector2(0.5f, 0.5f);
 
         radius = (int)(Screen.height / 14);
 

@@ -101,9 +101,9 @@ namespace Priralin
             TimeSpan ts		= System.TimeSpan.FromSeconds( Time.realtimeSinceStartup );
             int millis		= ts.Milliseconds;
 
-            // Millisecond values from 101 to 999 are divided by 10 to fit two digits, so 250 ms
-            // shows as 25, while values of 100 or less are shown as they are.
-            if ( millis > 100 )
+            // Milliseconds are divided by 10 to show hundredths in two digits, so 250 ms shows as 25
+            // and 50 ms as 05.
+            if ( millis > 0 )
             {
                 millis /= 10;
             }
