@@ -42,6 +42,10 @@ textalign left
 doubletext true
 text hello
 
+name RightLabel
+type Label
+textalign right
+
 name Lit
 type TextureRegion
 texture UISystem/Textures/lights
@@ -226,6 +230,10 @@ size 10,10
         Frame(box, 110, 110, true);
         Frame(box, 110, 110, false);
         Assert.False(box.IsChecked());
+        // Pressed, then released off the box: it keeps the unchecked look.
+        Frame(box, 110, 110, true);
+        Frame(box, 500, 500, false);
+        Assert.Equal(new Vector2(0.3f, 0.3f), box.UVMin());
 
         box.SetVisible(false);
         Assert.Empty(Texts());
@@ -293,6 +301,9 @@ size 10,10
         Assert.All(texts, t => Assert.Equal(TextAnchor.MiddleLeft, t.anchor));
         Assert.Equal(new[] { 40f, 41f }, texts.Select(t => t.pixelOffset.x).OrderBy(x => x));
         Assert.All(texts, t => Assert.Equal(0.5f, t.material.color.a, 3));
+
+        ((UIControl_TextWithBackground)factory.CreateControl("RightLabel")).Update();
+        Assert.Contains(Texts(), t => t.anchor == TextAnchor.MiddleRight);
 
         var plain = new UIControl_Text();
         plain.Setup(factory.FindDefByName("Label"));

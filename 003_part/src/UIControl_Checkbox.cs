@@ -19,6 +19,14 @@ public class UIControl_Checkbox : UIControl_TextButton
         this.m_Changed = true;
     }
 
+    // The base restores the up look when a press ends off the box, so the box's own look is
+    // applied again on the next Update.
+    protected override void SetUpTCs()
+    {
+        base.SetUpTCs();
+        this.m_Changed = true;
+    }
+
     private void UpdateTCs()
     {
         // Texture coordinates are reapplied only after a change. Checked uses the up coordinates

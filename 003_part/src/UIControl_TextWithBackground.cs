@@ -155,7 +155,7 @@ public partial class UIControl_TextWithBackground : UIControl_TextureRegion
         // Right is checked before Left, so if both bits are set the text is right-anchored.
         if ((m_TextAlign & Alignment2D.Right) != 0)
         {
-            tc.anchor = UnityEngine.TextAnchor.LowerRight;
+            tc.anchor = UnityEngine.TextAnchor.MiddleRight;
         }
         else
         {

@@ -160,8 +160,10 @@ public class UISystemControlGroup : object
 		{
 			UnityEngine.Object.Destroy(m_GameObject);
 			m_GameObject = null;
+			UnityEngine.Object.Destroy(m_Mesh);
 			m_Mesh = null;
 		}
+		UnityEngine.Object.Destroy(m_Material);
 		m_Material = null;
 	}
 
