@@ -29,8 +29,8 @@ public class Adverts
     }
 
     /// <summary>
-    /// Only called from Update after a successful download. Weights stored by earlier runs
-    /// therefore apply only once a new download finishes.
+    /// Called from Init, so weights stored by earlier runs apply at once, and from Update after a
+    /// successful download.
     /// </summary>
     static void LoadPlayerPrefsWeights()
     {
@@ -72,6 +72,7 @@ public class Adverts
         {
             weights[Provider.Revmob] = weight;
         }
+        LoadPlayerPrefsWeights();
 
 
         // Retrieve dynamic weights

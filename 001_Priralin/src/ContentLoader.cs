@@ -97,6 +97,7 @@ public class ContentLoader
 		state = State.Failed;
 		errorType = error;
 		errorMessage = msg;
+		if (fileWWW != null) fileWWW.Dispose();
 	}
 	
 	public void Update()
@@ -125,10 +126,17 @@ public class ContentLoader
 							break;
 						}
 
+						try
 						{
 							// The manifest is a JSON array of RemoteFile entries; malformed JSON
-							// throws out of Update() instead of setting Failed.
+							// sets Failed.
 							files =  JsonMapper.ToObject<RemoteFile[]>(txt);
+						}
+						catch (System.Exception e)
+						{
+							Middleware.LogWarning(e.Message);
+							SetFailed(ErrorType.Error_Generic, "Returned data is invalid.");
+							break;
 						}
 
 						state = State.UpdatingLocalContent;
@@ -254,6 +262,7 @@ public class ContentLoader
 			}
 			
 			// Clearing the handle is what lets the next Update() move to the following file.
+			fileWWW.Dispose();
 			fileWWW = null;
 		}
 	}

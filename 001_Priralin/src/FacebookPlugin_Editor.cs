@@ -85,7 +85,7 @@ public class FacebookPlugin_Editor : Priralin.FacebookPlugin
 					string url = "fbconnect://success?request=100000000000001";
 					for (int i=0; i<4; i++)
 					{
-						url = url+"&to%5B0%5D="+Random.Range(1073741823, int.MaxValue);
+						url = url+"&to%5B"+i+"%5D="+Random.Range(1073741823, int.MaxValue);
 					}
 					plugin.AddMessage(target, url);
 					break;

@@ -133,7 +133,7 @@ namespace UnityEngine
     }
 
     /// <summary>Fetches its url over HTTP in the background; error is null on success.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(10) };
         readonly Task request;
@@ -169,6 +169,8 @@ namespace UnityEngine
                 return bytes != null && t.LoadImage(bytes) ? t : null;
             }
         }
+
+        public void Dispose() => data = null;
     }
 
     /// <summary>The Java bridge exists only on Android; here it holds nothing and calls nothing.</summary>
