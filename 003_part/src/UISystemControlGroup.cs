@@ -56,10 +56,10 @@ public class UISystemControlGroup : object
 
 	public virtual bool RemoveControl( UIControl el)
 	{
-		int num = m_Controls.length;
+		int count = m_Controls.length;
 		int i = 0;
 		UIControl element = default(UIControl);
-		while (i < num)
+		while (i < count)
 		{
 			// Only the first match is removed, so a control added twice stays in the list once.
 			if (RuntimeServices.EqualityOperator(m_Controls[i], el))
@@ -77,9 +77,9 @@ public class UISystemControlGroup : object
 
 	public virtual bool IsControlAdded( UIControl el)
 	{
-		int num = m_Controls.length;
+		int count = m_Controls.length;
 		int i = 0;
-		while (i < num)
+		while (i < count)
 		{
 			if (RuntimeServices.EqualityOperator(m_Controls[i], el))
 			{
@@ -92,8 +92,8 @@ public class UISystemControlGroup : object
 
 	public virtual void RemoveAllControls()
 	{
-		int num = m_Controls.length;
-		for (int i = 0; i < num; i++)
+		int count = m_Controls.length;
+		for (int i = 0; i < count; i++)
 		{
 			UIControl element = (m_Controls[i] as UIControl);
 			element.OnRemove();
@@ -106,11 +106,11 @@ public class UISystemControlGroup : object
 
 	public virtual UIControl GetControlByName(string name )
 	{
-		int num = 0;
+		int i = 0;
 		UIControl element = default(UIControl);
-		for (; num < m_Controls.length; num++)
+		for (; i < m_Controls.length; i++)
 		{
-			element = (m_Controls[num] as UIControl);
+			element = (m_Controls[i] as UIControl);
 			if( element.GetName() == name )
 			{
 				return element;
@@ -132,8 +132,8 @@ public class UISystemControlGroup : object
 		{
 			InitGameObjects();
 		}
-		int num = m_Controls.length;
-		for (int i = 0; i < num; i++)
+		int count = m_Controls.length;
+		for (int i = 0; i < count; i++)
 		{
 			UIControl element = (m_Controls[i] as UIControl);
 
@@ -205,29 +205,28 @@ public class UISystemControlGroup : object
 		// -0.5..0.5 to fit the unit-scaled mesh. On an 800-wide screen, x 200 becomes 0.25 - 0.5 =
 		// -0.25.
 		Vector3 vector = new Vector3();
-		float num = Screen.width;
-		float num2 = Screen.height;
+		float screenWidth = Screen.width;
+		float screenHeight = Screen.height;
 		Rect elementRect = q.ComputeFinalDimensions();
-		int num3 = n;
-		if (num3 == 0)
+		if (n == 0)
 		{
-			vector.x = elementRect.x/num;
-			vector.y = elementRect.y/num2;
+			vector.x = elementRect.x/screenWidth;
+			vector.y = elementRect.y/screenHeight;
 		}
-		else if (num3 == 1)
+		else if (n == 1)
 		{
-			vector.x = (elementRect.x+elementRect.width)/num;
-			vector.y = elementRect.y/num2;
+			vector.x = (elementRect.x+elementRect.width)/screenWidth;
+			vector.y = elementRect.y/screenHeight;
 		}
-		else if (num3 == 2)
+		else if (n == 2)
 		{
-			vector.x = elementRect.x/num;
-			vector.y = (elementRect.y+elementRect.height)/num2;
+			vector.x = elementRect.x/screenWidth;
+			vector.y = (elementRect.y+elementRect.height)/screenHeight;
 		}
-		else if (num3 == 3)
+		else if (n == 3)
 		{
-			vector.x = (elementRect.x+elementRect.width)/num;
-			vector.y = (elementRect.y+elementRect.height)/num2;
+			vector.x = (elementRect.x+elementRect.width)/screenWidth;
+			vector.y = (elementRect.y+elementRect.height)/screenHeight;
 		}
 
 		vector.x = vector.x-0.5f;
@@ -242,12 +241,12 @@ public class UISystemControlGroup : object
 			vector.z = 0f;
 			//move point into depth
 			float angle = (Camera.main.fov*3.14159265f)/180;
-			float num15 = Mathf.Sin(angle);
+			float sinAngle = Mathf.Sin(angle);
 			float near = Camera.main.near;
 			// The sine cancels, so the factor is (near+z)/near. With near 0.3 and z 0.3 it is 2,
 			// so a deeper quad still covers the same screen area.
-			float num16 = (num15*(near+z))/(num15*near);
-			vector *= num16;
+			float depthScale = (sinAngle*(near+z))/(sinAngle*near);
+			vector *= depthScale;
 			vector.z = z;
 		}
 		return vector;
@@ -255,12 +254,12 @@ public class UISystemControlGroup : object
 
 	private void BuildMesh()
 	{
-		Array array = new Array();
-		Array array2 = new Array();
-		Array array3 = new Array();
-		Array array4 = new Array();
-		int num = m_Controls.length;
-		for (int i = 0; i < num; i++)
+		Array vertices = new Array();
+		Array uvs = new Array();
+		Array triangles = new Array();
+		Array colours = new Array();
+		int count = m_Controls.length;
+		for (int i = 0; i < count; i++)
 		{
 			UIControl element = (m_Controls[i] as UIControl);
 
@@ -270,40 +269,40 @@ public class UISystemControlGroup : object
 			}
 			// This is the first vertex index of the quad. Triangles (0,1,2) and (1,3,2) share the
 			// 1-2 diagonal, so the second quad uses 4..7.
-			int num2 = array.length;
+			int firstVertex = vertices.length;
 			float zOffset = element.GetZOffset();
-			Vector3 absoluteCoordinates = GetAbsoluteCoordinates(element, 0, zOffset);
-			Vector3 absoluteCoordinates2 = GetAbsoluteCoordinates(element, 1, zOffset);
-			Vector3 absoluteCoordinates3 = GetAbsoluteCoordinates(element, 2, zOffset);
-			Vector3 absoluteCoordinates4 = GetAbsoluteCoordinates(element, 3, zOffset);
-			array.Add(absoluteCoordinates);
-			array.Add(absoluteCoordinates2);
-			array.Add(absoluteCoordinates3);
-			array.Add(absoluteCoordinates4);
+			Vector3 topLeft = GetAbsoluteCoordinates(element, 0, zOffset);
+			Vector3 topRight = GetAbsoluteCoordinates(element, 1, zOffset);
+			Vector3 bottomLeft = GetAbsoluteCoordinates(element, 2, zOffset);
+			Vector3 bottomRight = GetAbsoluteCoordinates(element, 3, zOffset);
+			vertices.Add(topLeft);
+			vertices.Add(topRight);
+			vertices.Add(bottomLeft);
+			vertices.Add(bottomRight);
 			// Each list gets exactly four entries per visible control, which keeps vertices, uv
 			// and colors the same length.
-			array4.Add(element.Colour());
-			array4.Add(element.Colour());
-			array4.Add(element.Colour());
-			array4.Add(element.Colour());
-			array2.Add(element.GetTopLeftUV());
-			array2.Add(element.GetTopRightUV());
-			array2.Add(element.GetBottomLeftUV());
-			array2.Add(element.GetBottomRightUV());
-			array3.Add(num2 + 0);
-			array3.Add(num2 + 1);
-			array3.Add(num2 + 2);
-			array3.Add(num2 + 1);
-			array3.Add(num2 + 3);
-			array3.Add(num2 + 2);
+			colours.Add(element.Colour());
+			colours.Add(element.Colour());
+			colours.Add(element.Colour());
+			colours.Add(element.Colour());
+			uvs.Add(element.GetTopLeftUV());
+			uvs.Add(element.GetTopRightUV());
+			uvs.Add(element.GetBottomLeftUV());
+			uvs.Add(element.GetBottomRightUV());
+			triangles.Add(firstVertex + 0);
+			triangles.Add(firstVertex + 1);
+			triangles.Add(firstVertex + 2);
+			triangles.Add(firstVertex + 1);
+			triangles.Add(firstVertex + 3);
+			triangles.Add(firstVertex + 2);
 		}
 		// Clearing first stops new triangles being checked against the old vertex count when the
 		// quad count shrinks.
 		m_Mesh.Clear();
-		m_Mesh.vertices = (Vector3[]) array.ToBuiltin(typeof(Vector3));
-		m_Mesh.uv = (Vector2[]) array2.ToBuiltin(typeof(Vector2));
-		m_Mesh.triangles = (int[]) array3.ToBuiltin(typeof(int));
-		m_Mesh.colors = (Color[]) array4.ToBuiltin(typeof(Color));
+		m_Mesh.vertices = (Vector3[]) vertices.ToBuiltin(typeof(Vector3));
+		m_Mesh.uv = (Vector2[]) uvs.ToBuiltin(typeof(Vector2));
+		m_Mesh.triangles = (int[]) triangles.ToBuiltin(typeof(int));
+		m_Mesh.colors = (Color[]) colours.ToBuiltin(typeof(Color));
 		m_Mesh.RecalculateBounds();
 		m_ContentsChanged = false;
 	}	
@@ -312,10 +311,10 @@ public class UISystemControlGroup : object
 	{
 		// This is half the field of view in radians. The result is 2·n·tan(fov/2): fov 60 at n 1
 		// gives about 1.155.
-		float num = (Camera.main.fov)/360 * 3.14159265f;
-		float num5 = n / Mathf.Cos(num);
-		float b = Mathf.Sqrt(num5 * num5 - n * n);
-		return b * 2;
+		float halfFov = (Camera.main.fov)/360 * 3.14159265f;
+		float hypotenuse = n / Mathf.Cos(halfFov);
+		float halfHeight = Mathf.Sqrt(hypotenuse * hypotenuse - n * n);
+		return halfHeight * 2;
 	}
 
 	private void UpdateTransform()
@@ -324,18 +323,18 @@ public class UISystemControlGroup : object
 		{
 			Transform transform = Camera.main.transform;
 			// The tiny offset past the near plane keeps the mesh from being clipped.
-			float num = Camera.main.near+0.00001f;
-			m_GameObject.transform.position = transform.position+transform.rotation*new Vector3(0f, 0f, num);
+			float distance = Camera.main.near+0.00001f;
+			m_GameObject.transform.position = transform.position+transform.rotation*new Vector3(0f, 0f, distance);
 			m_GameObject.transform.localRotation = transform.rotation;
-			float num2 = MeshHeight(num);
-			float num3 = Screen.width;
-			float num4 = Screen.height;
-			float num5 = num3 / num4;
-			float x = num2 * num5;
+			float height = MeshHeight(distance);
+			float screenWidth = Screen.width;
+			float screenHeight = Screen.height;
+			float aspect = screenWidth / screenHeight;
+			float width = height * aspect;
 			// The scale stretches the unit mesh over the view. Width is height times aspect, so
 			// 1.155 at 16:9 gives about 2.05.
-			Vector3 vector = new Vector3(x, num2, 1f);
-			m_GameObject.transform.localScale = vector;
+			Vector3 scale = new Vector3(width, height, 1f);
+			m_GameObject.transform.localScale = scale;
 		}
 	}
 
