@@ -315,7 +315,7 @@ size 10,10
     {
         var parent = new UIControl();
         parent.SetDimensions(new Rect(10, 20, 200, 80));
-        parent.ScaleUnifomlyToPixels(100, UIControl.Axis.X);
+        parent.ScaleUniformlyToPixels(100, UIControl.Axis.X);
         Assert.Equal(new Rect(10, 20, 100, 40), parent.GetDimensions());
         parent.Align(Alignment2D.HCentre | Alignment2D.Bottom);
         Assert.Equal(new Vector2(462, 728), parent.GetPos());

@@ -53,19 +53,19 @@ public partial class DebugUtils : MonoBehaviour
             {
                 return false;
             }
-            MenuOptionState objAsPart = obj as MenuOptionState;
+            MenuOptionState other = obj as MenuOptionState;
             
-            if (objAsPart == null) 
+            if (other == null) 
             {
                 return false;
             }
+            string otherText;
+            other.option( out otherText, false );
+
             string thisText;
-            objAsPart.option( out thisText, false );
+            option( out thisText, false );
 
-            string otherTest;
-            option( out otherTest, false );
-
-            return thisText== otherTest;
+            return otherText== thisText;
         }
     }
 

@@ -61,7 +61,7 @@ public class ExtrasScreen : GameScreen {
 		// each height.
 		totalHeight = 0.0f;
 		foreach(UIControl c in allControls) {
-			c.ScaleUnifomlyToPixels((int)(c.Height()*scale), UIControl.Axis.Y);
+			c.ScaleUniformlyToPixels((int)(c.Height()*scale), UIControl.Axis.Y);
 			totalHeight += c.Height();
 		}
 		

@@ -79,7 +79,7 @@ public class FrontEndScreen: GameScreen {
 		// The picture fills 45% of the screen height, truncated to whole pixels, and is centred
 		// horizontally.
 		float height = (int)((Screen.height)*0.45f);
-		backPic.ScaleUnifomlyToPixels((int)height, UIControl.Axis.Y);
+		backPic.ScaleUniformlyToPixels((int)height, UIControl.Axis.Y);
 		float width = (int)backPic.Width();
 		
 		float centerX = 0.5f*(Screen.width-width);

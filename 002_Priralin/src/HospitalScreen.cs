@@ -1967,11 +1967,11 @@ buttons[3].InitAlphaTimes (0);
             
             // One event per 30-second bucket reached, e.g. a goTimer of 95 gives bucket 3 and logs
             // 90. lastAnalytic is reset in NewGame() so each round logs again from the start.
-            int anal = (int)(goTimer / 30f);
-            if (anal > lastAnalytic)
+            int bucket = (int)(goTimer / 30f);
+            if (bucket > lastAnalytic)
             {
-                lastAnalytic = anal;
-                string name = "\u200BSurvivedSeconds_" + (30 * anal);
+                lastAnalytic = bucket;
+                string name = "\u200BSurvivedSeconds_" + (30 * bucket);
                 Analytics.LogEvent (name);
             }
 

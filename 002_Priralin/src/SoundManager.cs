@@ -243,9 +243,9 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 
-	public void UpdateSoundManager(float gameTime)
+	public void UpdateSoundManager(float elapsed)
 	{
-		CheckBackgroundFade(gameTime);
+		CheckBackgroundFade(elapsed);
 	}
 	
 	/// <summary>

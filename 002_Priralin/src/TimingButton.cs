@@ -443,7 +443,7 @@ public class TimingButton
         currentAddAlpha = 0;
 
         // Alpha is 0 for visible, +1 to fade toward the blank shell and -1 to fade toward the grey
-        // shell. See UpdateControlAlphas. The entries must stay in time order for Updatealpha.
+        // shell. See UpdateControlAlphas. The entries must stay in time order for UpdateAlpha.
         AddAlphaLoop(0.0f, 0);
         AddAlphaLoop(0.0f, 45);
         AddAlphaLoop(1.0f, 47);
@@ -537,7 +537,7 @@ public class TimingButton
         currentAddPos++;
     }
 
-    public void AddAlphaLoop(float pos, int loop)
+    public void AddAlphaLoop(float alphaLevel, int loop)
     {
         if (loop >= Loop_Offset)
         {
@@ -546,7 +546,7 @@ public class TimingButton
 
         float time = Delay_Time + (loop * 2);
 
-        AlphaTimes[currentAddAlpha].Alpha = pos;
+        AlphaTimes[currentAddAlpha].Alpha = alphaLevel;
         AlphaTimes[currentAddAlpha].Time = time;
         currentAddAlpha++;
     }
@@ -738,7 +738,7 @@ public class TimingButton
         }
     }
 
-    public void Updatealpha(float goTime)
+    public void UpdateAlpha(float goTime)
     {
         AlphaTime lastTime = null;
         AlphaTime nextTime = null;
@@ -869,7 +869,7 @@ public class TimingButton
 
         CheckClicked(elapsedTime);
         UpdatePosition(goTime);
-        Updatealpha(goTime);
+        UpdateAlpha(goTime);
 
         RefreshControl();
     }
@@ -923,11 +923,11 @@ public class TimingButton
         buttonControl[0].SetColour(new Color(1.0f, 1.0f, 1.0f, newAlpha));
 
         float greyAlpha = 0.0f;
-        float realGreyAlpha = 0.0f;
+        float blankAlpha = 0.0f;
 
         if (alpha > 0.0f)
         {
-            realGreyAlpha = perc * shell;
+            blankAlpha = perc * shell;
         }
         else if (alpha < 0.0f)
         {
@@ -935,6 +935,6 @@ public class TimingButton
         }
 
         buttonControl[1].SetColour(new Color(1.0f, 1.0f, 1.0f, greyAlpha));
-        buttonControl[2].SetColour(new Color(1.0f, 1.0f, 1.0f, realGreyAlpha));
+        buttonControl[2].SetColour(new Color(1.0f, 1.0f, 1.0f, blankAlpha));
     }
 }

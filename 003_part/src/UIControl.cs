@@ -324,7 +324,7 @@ public class UIControl
     /// a size of 100x40. With a zero size on the axis and a positive target the scale is infinite,
     /// and the clamp reduces it to max.
     /// </summary>
-    public virtual void ScaleUnifomlyToPixelsMinMax(int sizePixels, Axis axis, float min, float max) {
+    public virtual void ScaleUniformlyToPixelsMinMax(int sizePixels, Axis axis, float min, float max) {
         float scale = 0.0f; 
         Rect d = GetDimensions();
         if(axis == Axis.X) {
@@ -338,9 +338,9 @@ public class UIControl
         SetDimensions(new Rect(d.x, d.y, d.width*scale, d.height*scale));
     }
 
-    public virtual void ScaleUnifomlyToPixels(int sizePixels, Axis axis) {
+    public virtual void ScaleUniformlyToPixels(int sizePixels, Axis axis) {
         // The upper bound of 100000 only keeps an infinite scale finite.
-        ScaleUnifomlyToPixelsMinMax(sizePixels, axis, 0.0f, 100000.0f);
+        ScaleUniformlyToPixelsMinMax(sizePixels, axis, 0.0f, 100000.0f);
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ public partial class UIControl_TextWithBackground : UIControl_TextureRegion
 {
     private string m_Text;
     private UnityEngine.GameObject m_GUIText;
-    private UnityEngine.GameObject m_GUIText1;
+    private UnityEngine.GameObject m_ShadowGUIText;
     private string m_FontName;
     private int m_FontSize;
     private int m_CharsPerLine;
@@ -108,11 +108,11 @@ public partial class UIControl_TextWithBackground : UIControl_TextureRegion
         {
             this.UpdateGUIText(m_GUIText, new Vector2(0, 0));
         }
-        if (m_GUIText1)
+        if (m_ShadowGUIText)
         {
             // The second copy sits at textControlOffset, one pixel right and one pixel down by
             // default.
-            this.UpdateGUIText(m_GUIText1, textControlOffset);
+            this.UpdateGUIText(m_ShadowGUIText, textControlOffset);
         }
     }
 
@@ -197,9 +197,9 @@ public partial class UIControl_TextWithBackground : UIControl_TextureRegion
     public override void SetAlpha(float alpha)
     {
         UnityEngine.GUIText tc;
-        if (m_GUIText1)
+        if (m_ShadowGUIText)
         {
-            tc = ((UnityEngine.GUIText)m_GUIText1.GetComponent("GUIText"));
+            tc = ((UnityEngine.GUIText)m_ShadowGUIText.GetComponent("GUIText"));
             tc.material.color = new Vector4(tc.material.color.r, tc.material.color.g, tc.material.color.b, alpha);
         }
         if (m_GUIText)
@@ -234,13 +234,11 @@ public partial class UIControl_TextWithBackground : UIControl_TextureRegion
 
     void CreateGUIText()
     {
-        UIControl_TextWithBackground obj1;
-        obj1 = this;
-        this.m_GUIText = obj1.CreateTextControl(new Vector2(0, 0), m_TextColour, 0);
+        this.m_GUIText = this.CreateTextControl(new Vector2(0, 0), m_TextColour, 0);
         if (m_DoubleText)
         {
             // The shadow copy is drawn in opaque black.
-            this.m_GUIText1 = obj1.CreateTextControl(this.textControlOffset, new Vector4(0, 0, 0, 1), -1f);
+            this.m_ShadowGUIText = this.CreateTextControl(this.textControlOffset, new Vector4(0, 0, 0, 1), -1f);
         }
     }
 
@@ -251,10 +249,10 @@ public partial class UIControl_TextWithBackground : UIControl_TextureRegion
             UnityEngine.Object.Destroy(m_GUIText);
             m_GUIText = null;
         }
-        if (m_GUIText1 != null)
+        if (m_ShadowGUIText != null)
         {
-            UnityEngine.Object.Destroy(m_GUIText1);
-            m_GUIText1 = null;
+            UnityEngine.Object.Destroy(m_ShadowGUIText);
+            m_ShadowGUIText = null;
         }
     }
 
