@@ -136,7 +136,7 @@ public partial class DebugUtils : MonoBehaviour
     {
         if ( Input.GetMouseButton( 0 )  )
         {
-            mousePos= (Vector2)Input.mousePosition;
+            mousePos= Input.mousePosition;
         }
 
         // Counts a press only on the frame the button goes from down to up.

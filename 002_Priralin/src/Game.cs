@@ -177,7 +177,7 @@ public class game : MonoBehaviour
 				
 		// Other scores are hundredths of a second; 1234 gives 12 seconds and 34 hundredths. The
 		// leading spaces roughly line up scores of different lengths.
-		float seconds = (float)score * 0.01f;
+		float seconds = score * 0.01f;
 		int intSeconds = (int)(seconds);
 		string hundredths = (score - 100 * intSeconds).ToString("00");
 		

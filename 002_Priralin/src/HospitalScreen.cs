@@ -1624,7 +1624,7 @@ buttons[3].InitAlphaTimes (0);
             lightPos = MUSIC_DELAY;
         }
 
-        float scaleDown = 1f * lightPos;
+        float scaleDown = lightPos;
         scaleDown *= scaleDown;
         
         if (scaleDown < MUSIC_DELAY)
@@ -1743,8 +1743,6 @@ buttons[3].InitAlphaTimes (0);
         lightsOverlay.SetColour(new Color(1, 1, 1, overlay));
         
         float lightsTime = goTimer;
-        if (lightsTime > 0.01f)
-            lightsTime *= 1f;
 
         float wobbleX = (float)System.Math.Sin(lightsTime * 0.9f);
         float wobbleY = (float)System.Math.Sin(lightsTime * 1.35f);
@@ -1984,11 +1982,11 @@ buttons[3].InitAlphaTimes (0);
             // Volume ramps linearly from 0 at 0.1 s to full at 0.6 s, e.g. at goTimer 0.35 the
             // scale is 0.5.
             float soundScale = 1;
-            float tmp = goTimer - 0.1f;
-            if (tmp < 0) soundScale = 0;
-            else if (tmp < 0.5f)
+            float rampTime = goTimer - 0.1f;
+            if (rampTime < 0) soundScale = 0;
+            else if (rampTime < 0.5f)
             {
-                soundScale = (tmp / 0.500f) * 1f;
+                soundScale = rampTime / 0.500f;
             }
             SoundManager.The().ChangeVolume (soundScale, 0.2f);
             

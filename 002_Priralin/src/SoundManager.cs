@@ -59,8 +59,6 @@ public class SoundManager : MonoBehaviour
 	/// </summary>
 	public void ChangeVolume(float vol, float spd)
 	{
-		float volAdjust = 1.0f;	
-		vol *= volAdjust;
 		fadeSpeed = spd;
 
 		if (playingVolume != vol)
@@ -71,8 +69,6 @@ public class SoundManager : MonoBehaviour
 	
 	public void PlayBackground(int idx, float fadetime, float vol, bool loop)
 	{
-		float volAdjust = 1.0f;	
-		vol *= volAdjust;
 
 		if (game.SOUND_OFF)
 		{
@@ -256,7 +252,7 @@ public class SoundManager : MonoBehaviour
 		if (instance == null)
 		{
 			GameObject go = new GameObject("SoundManager");
-			instance = go.AddComponent<SoundManager>() as SoundManager;
+			instance = go.AddComponent<SoundManager>();
 			instance.playingBackground = go.AddComponent<AudioSource>();
 		}
 

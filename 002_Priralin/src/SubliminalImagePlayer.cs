@@ -80,8 +80,7 @@ public class SubliminalImagePlayer : Messenger
 			return;
 		}
 
-		ScaleMode sm = ScaleMode.ScaleToFit;
-		sm = ScaleMode.StretchToFill;
+		ScaleMode sm = ScaleMode.StretchToFill;
 
 		GUI.color = new Color(1.0f,1.0f,1.0f,1.0f);
 		float width = Screen.width * ( 1.0f - 2 *screenEdgeMargin);

@@ -378,7 +378,7 @@ public class TimingButton
         // fractions from 0 to 1.
         Vector2 middle = new Vector2(game.MainScreen.MidScreenLeft() + position.x * game.MainScreen.MidScreenWidth(), position.y * Screen.height);
         
-        Rect r = new Rect((int)middle.x - radius, (int)middle.y - radius, (int) (2 * radius), (int) (2 * radius));
+        Rect r = new Rect((int)middle.x - radius, (int)middle.y - radius, 2 * radius, 2 * radius);
         buttonControl[0].SetDimensions(r);
         buttonControl[1].SetDimensions(r);
         buttonControl[2].SetDimensions(r);

@@ -200,10 +200,7 @@ public class UIControlFactory : LineProcessor
 	}
     
     public virtual UIControl CreateControl(String Name) {
-        UIControlDef def = null;
-        if(def == null) {
-            def = FindDefByName(Name);
-        }
+        UIControlDef def = FindDefByName(Name);
 
         if(def == null) {
             Debug.LogError("Error: Could not create hud element '" + Name + "' because it's definition has not been found.");

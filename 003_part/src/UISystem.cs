@@ -32,7 +32,7 @@ public class UISystem
         {
             string tName;
             int i;
-            if (c.GetTextureName() == (string)null || c.GetTextureName() == string.Empty)
+            if (c.GetTextureName() == null || c.GetTextureName() == string.Empty)
                 tName = m_DefaultTextureName;
             else
                 tName = c.GetTextureName();
@@ -215,7 +215,7 @@ public class UISystem
 
     public static Vector2 GetScreenRes()
     {
-        return new Vector2((float)Screen.width, (float)Screen.height);
+        return new Vector2(Screen.width, Screen.height);
     }
 
     public static UIControl CreateAndAddControl(string controlDefName)
@@ -232,7 +232,7 @@ public class UISystem
     {
         UIControl_Button b;
         // The `as` cast gives null for a missing name or a non-button, so both cases return false.
-        b = (UIControl_Button)(UISystem.GetControlByName(buttonName) as UIControl_Button);
+        b = UISystem.GetControlByName(buttonName) as UIControl_Button;
         return !RuntimeServices.EqualityOperator(b, null) && b.Clicked();
     }
 
