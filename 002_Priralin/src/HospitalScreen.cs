@@ -176,7 +176,7 @@ public class HospitalScreen : GameScreen
     /// </summary>
     public override void Init()
     {		
-buttons[0] = new TimingButton (this, 1);
+buttons[0] = new TimingButton (this, TimingButton.ButtonType_ButtonB);
 
 buttons[0].Position = B_POSITION;
 
@@ -420,7 +420,7 @@ buttons[0].AddRandomPositionLoop (177);
 buttons[0].AddPositionLoop (B_POSITION, 179);
 buttons[0].InitAlphaTimes (0);
 
-buttons[1] = new TimingButton (this, 0);
+buttons[1] = new TimingButton (this, TimingButton.ButtonType_ButtonA);
 
 buttons[1].Position = A_POSITION;
 
@@ -679,7 +679,7 @@ buttons[1].AddRandomPositionLoop (177);
 buttons[1].AddPositionLoop (A_POSITION, 179);
 buttons[1].InitAlphaTimes (0);
 
-buttons[2] = new TimingButton (this, 3);
+buttons[2] = new TimingButton (this, TimingButton.ButtonType_ButtonC);
 
 buttons[2].Position = C_POSITION;
 
@@ -966,7 +966,7 @@ buttons[2].AddRandomPositionLoop (177);
 buttons[2].AddPositionLoop (C_POSITION, 179);
 buttons[2].InitAlphaTimes (0);
 
-buttons[3] = new TimingButton (this, 2);
+buttons[3] = new TimingButton (this, TimingButton.ButtonType_ButtonD);
 
 buttons[3].Position = D_POSITION;
 

@@ -174,7 +174,7 @@ public class SoundManager : MonoBehaviour
 			{
 				float time = 0.0f;
 				// After a fade out, track 1 fades in over 2 seconds and the others over 0.5.
-				if (requestedBackIdx == 1)
+				if (requestedBackIdx == (int)BG_Tracks.Front_Sadness)
 				{
 					time = 2.0f;
 				}
