@@ -169,7 +169,7 @@ public partial class DebugUtils : MonoBehaviour
         {
             // Input.mousePosition has its origin at the bottom left while GUI uses the top left,
             // so this 50x50 rect is the bottom-left corner of the screen.
-            CheckNextPress( new Rect( 0, 0, 50, 50 ) ); // top left, stage 0
+            CheckNextPress( new Rect( 0, 0, 50, 50 ) ); // bottom left, stage 0
 
         }
         else if ( PlayerPrefs.GetInt( "ZALLAFENDebug_MenuActivationStage", 0 ) == 1 ) 

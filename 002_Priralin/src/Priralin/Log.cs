@@ -74,11 +74,11 @@ namespace Priralin
         {
             // The stored ints are cast without range checks; the menu options below only ever save
             // valid values.
-            int alignmentInt= PlayerPrefs.GetInt( "Priralin.Log_alignment", (int)LogAlignment.TopLeft );
-            alignment= ( LogAlignment )alignmentInt;
+            int storedInt= PlayerPrefs.GetInt( "Priralin.Log_alignment", (int)LogAlignment.TopLeft );
+            alignment= ( LogAlignment )storedInt;
 
-            alignmentInt= PlayerPrefs.GetInt( "Priralin.Log_size", (int)LogSize.Relative );
-            size= ( LogSize )alignmentInt;
+            storedInt= PlayerPrefs.GetInt( "Priralin.Log_size", (int)LogSize.Relative );
+            size= ( LogSize )storedInt;
         }
 
         //----------------------------------------------------
