@@ -15,7 +15,7 @@ class Analytics_iOS : AnalyticsInterface
     public static extern void _FlurryLogEvent(string eventName);
     
     [DllImport ("__Internal")]
-    public static extern void _FlurrySetUserId(string eventName);
+    public static extern void _FlurrySetUserId(string userId);
 
     #endregion
 
