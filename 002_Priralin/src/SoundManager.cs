@@ -1,5 +1,4 @@
 using UnityEngine;
-
 public class SoundManager : MonoBehaviour
 {
 	static SoundManager instance = null;
@@ -69,7 +68,6 @@ public class SoundManager : MonoBehaviour
 	
 	public void PlayBackground(int idx, float fadetime, float vol, bool loop)
 	{
-
 		if (game.SOUND_OFF)
 		{
 			return;
